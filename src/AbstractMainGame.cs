@@ -189,6 +189,7 @@ public class AbstractMainGame : AbstractGame
         history.Clear();
         rolling = false;
         playing = true;
+        gameOver.gameObject.SetActive(false);
     }
 
     public override void Undo()

@@ -136,10 +136,6 @@ public class AbstractMiniGame : AbstractGame
         // Time grows with mode: level 0 starts at 60 s and level 1 at 90 s. NextLevel then adds
         // its bonus on top.
         timer = 60 + 30 * level;
-        if (level == 1)
-        {
-            vortices.Add(new GameObject("vortex", typeof(SpriteRenderer)).AddComponent<Vortex>());
-        }
         NextLevel();
         StartCoroutine("Timer");
     }
@@ -213,6 +209,8 @@ public class AbstractMiniGame : AbstractGame
         int iceCnt = 0;
         if (level == 1)
         {
+            // Each board gets a new vortex, as QuitLevel destroys the last one.
+            vortices.Add(new GameObject("vortex", typeof(SpriteRenderer)).AddComponent<Vortex>());
             vortices[0].pos = gen.firstPos;
             vortices[0].transform.SetPositionAndRotation(GetPos(vortices[0].pos % xx, vortices[0].pos / xx, 0.01f), Quaternion.Euler(90f, 0f, 0f));
             vortices[0].GetComponent<SpriteRenderer>().sprite = tool.vortices[Random.Range(0, 7)];
@@ -845,6 +843,7 @@ public class AbstractMiniGame : AbstractGame
                 if (state[next] is >= 0 and < 16)
                 {
                     if (!use8ball || Is8[state[next]]) return (backDir ^ 1) << 8 | state[next];
+                    return -1;
                 }
                 if (state2[next] <= -3) backDir ^= 3 + state2[next] % 2;
             }

@@ -20,6 +20,16 @@ public class Ball : AbstractMoveableObject
         Tools.RollTo(this, game.GetPos(pos % game.xx, pos / game.xx, 0.5f));
     }
 
+    public void RollBy(Vector3 v)
+    {
+        Tools.RollBy(this, v);
+    }
+
+    public void RollTo(Vector3 v)
+    {
+        Tools.RollTo(this, v);
+    }
+
     /// <summary>
     /// Only a drag whose mouse change in a frame is longer than 0.2 counts as a move, so a small
     /// jitter does not start a roll.
