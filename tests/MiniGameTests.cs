@@ -62,7 +62,18 @@ public class MiniGameTests : Play
     }
 
     [Fact]
-    public void AMoveThatCannotBeMadeIsRefusedAndUndoTakesBackAStrike()
+    public void EveryGeneratedBoardHoldsSixToNineBalls()
+    {
+        var game = Open(1, 1);
+        for (var board = 0; board < 1000; board++)
+        {
+            Assert.InRange(Loop.roots.Count(root => root.activeSelf && root.GetComponent<Ball>() != null), 6, 9);
+            game.NextLevel();
+        }
+    }
+
+    [Fact]
+    public void AMoveThatCannotBeMadeIsRefusedAndUndoOrRestartTakesBackAStrike()
     {
         var game = Open(1, 15);
         var board = Show();
@@ -76,7 +87,11 @@ public class MiniGameTests : Play
 
         Drag(5, 1, UpLeft);
         Assert.Equal(balls.Count - 1, BallsOnTheBoard(Show()));
-        Run("click gameUI/undo", "wait 1");
-        Assert.Equal(balls, Regex.Matches(Show(), @"^\d+: ball .*$", RegexOptions.Multiline).Select(ball => ball.Value));
+        foreach (var button in new[] { "undo", "restart" })
+        {
+            Run($"click gameUI/{button}", "wait 1");
+            Assert.Equal(balls, Regex.Matches(Show(), @"^\d+: ball .*$", RegexOptions.Multiline).Select(ball => ball.Value));
+            Drag(5, 1, UpLeft);
+        }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: the frame loop, time, random numbers, input, saved preferences,
 // the application and the screen. Loop and Input.SetAxis are the stand-in's own: they let a host
-// (the example, the tests) begin a scene, play frames and set the mouse axes as Unity would.
+// (the example, the tests) begin a scene, play frames and set the mouse axes as Unity would;
+// Random.InitState, as in Unity, lets a test replay the same random numbers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
