@@ -394,9 +394,9 @@ public class AbstractMiniGame : AbstractGame
             if (dir == 2) return pos / xx == zz - 1 ? -1 : pos + xx;
             return pos / xx == 0 ? -1 : pos - xx;
         }
-        // On hex boards the diagonal moves treat every border cell as an exit. The boundary is
-        // checked before the row-parity offsets are applied.
-        if (pos % xx == 0 || pos % xx == xx - 1 || pos / xx == 0 || pos / xx == zz - 1) return -1;
+        // On hex boards a diagonal move leaves from the last row it heads for, and from the side
+        // column its row's offset turns it to: x = 0 on even rows (dir 3, 4), x = xx - 1 on odd.
+        if (pos / xx == (dir % 2 == 0 ? zz - 1 : 0) || pos % xx == (pos / xx % 2 == 0 ? 0 : xx - 1) && (dir == 3 || dir == 4) == (pos / xx % 2 == 0)) return -1;
         // Odd rows are shifted right, so a diagonal neighbour's index depends on row parity. For
         // example, with xx=8, going from pos 9 (row 1) in dir 2 gives 9 + 9 = 18.
         if (dir == 2) return pos + (pos / xx % 2 == 0 ? xx : xx + 1);
@@ -417,7 +417,7 @@ public class AbstractMiniGame : AbstractGame
         }
         else
         {
-            if (angle < 30) return 0;
+            if (angle <= 60) return 0;
             else if (angle > 60 && angle < 120)
             {
                 if (v.z > 0) return 2;

@@ -8,7 +8,7 @@ public class ChapterCarousel : MonoBehaviour, IDragHandler, IEndDragHandler
 
     bool draging;
     int dir;
-    float speed;
+    float speed = start;
 
     /// <summary>
     /// Pages are 1080 wide and page i rests at X = (3 - i) * 1080, so pages 0 to 6 span +3240 to

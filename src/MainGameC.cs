@@ -164,9 +164,9 @@ public class MainGameC : AbstractMainGame
                         Tools.RollTo(ball, GetPos(ball.pos % xx, ball.pos / xx, 0.5f));
                         upObj.Insert(ball);
                         RefreshBall2D(ball);
-                        // Ice just ahead of a ball that has stopped is broken: it is moved out of
-                        // view, marked inactive and logged so Undo can restore it.
-                        if (upObj.At(NextPos(ball.pos, dir)) is Ice ice)
+                        // Unbroken ice just ahead of a ball that has stopped is broken: it is moved
+                        // out of view, marked inactive and logged so Undo can restore it.
+                        if (upObj.At(NextPos(ball.pos, dir)) is Ice ice && ice.active)
                         {
                             ice.active = false;
                             ice.transform.position += 100 * Vector3.forward;

@@ -8,7 +8,7 @@ public class MenuUI : MonoBehaviour, IDragHandler, IEndDragHandler
     public GameObject[] basicObjects;
     bool draging;
     int dir;
-    float speed;
+    float speed = start;
 
     const int start = 3240, bound = 3780;
 

@@ -44,7 +44,12 @@ public class MenuTests : Play
     {
         var panel = GameObject.Find("longPanel").transform;
         var indicator = GameObject.Find("indicator").transform;
-        Run("wait 0.1", "click menuUI/start", "wait 1");
+        // A page button pressed before the carousel has ever moved still turns the page.
+        Run("wait 0.1");
+        GameObject.Find("menuUI").transform.Find("left").gameObject.SetActive(true);
+        Run("click menuUI/left", "wait 1");
+        Assert.Equal(3240, panel.localPosition.x);
+        Run("click menuUI/start", "wait 1");
         Assert.Equal(1080, panel.localPosition.x);
         Assert.Equal(2, PlayerPrefs.GetInt("last_chapter"));
         Assert.NotNull(GameObject.Find("left"));

@@ -52,7 +52,8 @@ public class MiniGameTests : Play
     [Fact]
     public void Mini2WantsTheLastBallOnTheVortexAndStartsAgain()
     {
-        Open(2, 1);
+        var game = Open(2, 1);
+        Assert.Equal(0, game.ParseDirection(new Vector3(1, 0, 1)));
         ClearThenRunOutOfTime(2, "本模式中最后一个球必须在漩涡上",
             (4, 2, Up), (1, 5, Right), (6, 8, Down), (6, 6, Left), (6, 9, Left), (5, 9, Down));
         var again = Run("click gameUI/gameOverMini/button2", "show");
@@ -84,6 +85,8 @@ public class MiniGameTests : Play
                 .Select(dir => $"drag {ball.Groups[1].Value} {directions[dir]}"))
             .First();
         Assert.Contains("gameUI/message: 此方向无法移动\n", Run(refused, "wait 1", "show"));
+        // Diagonal neighbours on the board's edge: up-left from (0,1) and up-right from (1,0).
+        Assert.Equal((16, 9, -1), (game.NextPos(8, 4), game.NextPos(1, 2), game.NextPos(16, 4)));
 
         Drag(5, 1, UpLeft);
         Assert.Equal(balls.Count - 1, BallsOnTheBoard(Show()));
