@@ -141,7 +141,7 @@ public class MainGameC : AbstractMainGame
         {
             foreach (Ball ball in rollingBalls)
             {
-                Tools.RollBy(ball, 9 * Time.deltaTime * GetDirection());
+                Tools.RollBy(ball, speed * Time.deltaTime * GetDirection());
                 // A rolling ball that reaches the edge ring falls off. Setting missing stops all
                 // further stepping until Restart or Undo.
                 if (ball.pos / xx == 0 || ball.pos / xx == zz - 1 || ball.pos % xx == 0 || ball.pos % xx == xx - 1)
@@ -151,7 +151,7 @@ public class MainGameC : AbstractMainGame
                 return;
             // The roll speed is nine cells per second; once schedule passes 1, the logical
             // positions move on one cell.
-            if ((schedule += Time.deltaTime * 9) > 1)
+            if ((schedule += Time.deltaTime * speed) > 1)
             {
                 schedule -= 1;
                 foreach (Ball ball in rollingBalls)
