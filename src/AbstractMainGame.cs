@@ -147,7 +147,7 @@ public class AbstractMainGame : AbstractGame
         {
             var obj = new GameObject($"ball2D_{i}");
             var rect = obj.AddComponent<RectTransform>();
-            rect.SetParent(ui.Find("process").transform, false);
+            rect.SetParent(ui.Find("process"), false);
             if(count > 6)
             {
                 rect.sizeDelta = new Vector2(50, 50);
@@ -287,12 +287,10 @@ public class AbstractMainGame : AbstractGame
         gameOver.Find("text1").GetComponent<Text>().text = $"步数 : {move}";
         gameOver.Find("text2").GetComponent<Text>().text = $"个人最好 : {record}";
         gameOver.Find("text3").GetComponent<Text>().text = $"最优解 : {levelInfo.optimal}";
-        var s1 = tools.starOn;
-        var s0 = tools.starOff;
         for (int i = 0; i < 3; i++)
         {
             var img = gameOver.Find($"star{i + 1}").GetComponent<Image>();
-            img.sprite = i < star ? s1 : s0;
+            img.sprite = i < star ? tools.starOn : tools.starOff;
             // Star sprites cap at three; a fourth, optimal rank only shows as a full white tint.
             img.color = star == 4 ? Color.white : new Color(.95f, .95f, .95f);
         }

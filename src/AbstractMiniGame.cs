@@ -176,7 +176,7 @@ public class AbstractMiniGame : AbstractGame
             {
                 for (int x = 0; x < xx; x++)
                 {
-                    _ = Instantiate(chapter switch
+                    Instantiate(chapter switch
                     {
                         1 => tool.rockGround,
                         2 => tool.iceDesk,
@@ -194,7 +194,7 @@ public class AbstractMiniGame : AbstractGame
                 {
                     if (x < 0 || x >= xx || z < 0 || z >= zz)
                     {
-                        _ = Instantiate(chapter switch
+                        Instantiate(chapter switch
                         {
                             1 => tool.rockGround,
                             2 => tool.iceDesk,
@@ -382,7 +382,7 @@ public class AbstractMiniGame : AbstractGame
         vortices.Clear();
         foreach (var g in balls) Destroy(g.gameObject);
         balls.Clear();
-        environments[chapter - 1].gameObject.SetActive(false);
+        environments[chapter - 1].SetActive(false);
         messageText.text = "";
     }
     public int NextPos(int pos, int dir)
@@ -703,7 +703,7 @@ public class AbstractMiniGame : AbstractGame
                     }
                     else
                     {
-                        if (Random.value < (++curDig) * 0.1f * 1.0f) L.Add(nextCur);
+                        if (Random.value < (++curDig) * 0.1f) L.Add(nextCur);
                         else if (Random.value < curDig * 0.25f)
                         {
                             for (int i = 0; i < TotalDir; i++)

@@ -78,11 +78,11 @@ public class ChapterCarousel : MonoBehaviour, IDragHandler, IEndDragHandler
         if (dir == 1)
         {
             // Rounds toward the drag direction: X = 2000 gives 1.15, so page 2.
-            current = (Mathf.CeilToInt((start - X) / 1080));
+            current = Mathf.CeilToInt((start - X) / 1080);
         }
         else if (dir == -1)
         {
-            current = (Mathf.FloorToInt((start - X) / 1080));
+            current = Mathf.FloorToInt((start - X) / 1080);
         }
 
         speed = start;

@@ -77,8 +77,7 @@ public class MainGameB : AbstractMainGame
             }
             else
             {
-                GameObject empty = new GameObject();
-                Wall wall = empty.AddComponent<Wall>();
+                Wall wall = new GameObject().AddComponent<Wall>();
                 wall.pos = i;
                 downObj.Add(wall);
             }

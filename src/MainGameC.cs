@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -131,8 +130,7 @@ public class MainGameC : AbstractMainGame
     /// </summary>
     public override void SetRollingBall(Ball firstBall)
     {
-        IEnumerable<Ball> rolling = balls.Where(ball => ball.num == firstBall.num);
-        rollingBalls = rolling.ToArray();
+        rollingBalls = balls.Where(ball => ball.num == firstBall.num).ToArray();
     }
 
     private void Update()

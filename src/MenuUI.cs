@@ -56,8 +56,8 @@ public class MenuUI : MonoBehaviour, IDragHandler, IEndDragHandler
         else if (X < -start) dir = -1;
 
         // Round toward the drag direction: X = 1000 gives 2.07, so page 3.
-        if (dir == 1) current = Mathf.CeilToInt((float)(start - X) / 1080);
-        else if (dir == -1) current = Mathf.FloorToInt((float)(start - X) / 1080);
+        if (dir == 1) current = Mathf.CeilToInt((start - X) / 1080);
+        else if (dir == -1) current = Mathf.FloorToInt((start - X) / 1080);
 
         speed = start;
     }
