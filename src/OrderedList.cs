@@ -35,15 +35,15 @@ public class OrderedList<T>: List<T> where T: AbstractObject {
     }
 
     /// <summary>
-    /// end is exclusive; e.g. pos 2,5,5,9 with index 5 gives 1.
+    /// end is exclusive; e.g. pos 2,5,5,9 with pos 5 gives 1.
     /// </summary>
-    int LowerBound(int index, int start, int end) {
-        if (start == Count || this[start].pos >= index) return start;
+    int LowerBound(int pos, int start, int end) {
+        if (start == Count || this[start].pos >= pos) return start;
         var mid = (start + end) >> 1;
-        if (this[mid].pos >= index) {
-            return LowerBound(index, start, mid);
+        if (this[mid].pos >= pos) {
+            return LowerBound(pos, start, mid);
         } else {
-            return LowerBound(index, mid + 1, end);
+            return LowerBound(pos, mid + 1, end);
         }
     }
 }
