@@ -47,12 +47,11 @@ public class MainGameB : AbstractMainGame
                 else
                 {
                     // A five-character token fills a rectangle: columns from s[1] to s[2] and rows
-                    // from s[3] to s[4]. The local xx shadows the field, so this.xx is needed for
-                    // the row stride.
-                    int x = Tools.ToNum(s[1]), y = Tools.ToNum(s[2]), xx = Tools.ToNum(s[3]), yy = Tools.ToNum(s[4]);
-                    for (int i = x; i <= y; i++)
-                        for (int j = xx; j <= yy; j++)
-                            state[j * this.xx + i] = st;
+                    // from s[3] to s[4].
+                    int x0 = Tools.ToNum(s[1]), x1 = Tools.ToNum(s[2]), z0 = Tools.ToNum(s[3]), z1 = Tools.ToNum(s[4]);
+                    for (int i = x0; i <= x1; i++)
+                        for (int j = z0; j <= z1; j++)
+                            state[j * xx + i] = st;
                 }
             }
             else if (s[0] == 'h')

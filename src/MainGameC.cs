@@ -50,10 +50,10 @@ public class MainGameC : AbstractMainGame
                 }
                 else
                 {
-                    int x = Tools.ToNum(s[1]), y = Tools.ToNum(s[2]), xx = Tools.ToNum(s[3]), yy = Tools.ToNum(s[4]);
-                    for (int i = x; i <= y; i++)
-                        for (int j = xx; j <= yy; j++)
-                            state[j * this.xx + i] = st;
+                    int x0 = Tools.ToNum(s[1]), x1 = Tools.ToNum(s[2]), z0 = Tools.ToNum(s[3]), z1 = Tools.ToNum(s[4]);
+                    for (int i = x0; i <= x1; i++)
+                        for (int j = z0; j <= z1; j++)
+                            state[j * xx + i] = st;
                 }
             }
             else if (s[0] == 'i')
