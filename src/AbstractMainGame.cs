@@ -198,20 +198,20 @@ public class AbstractMainGame : AbstractGame
         ui.Find("moveText").GetComponent<Text>().text = $"步数 : {--move}";
         // History is grouped per move: a -1 marker followed by one entry per ball, so popping
         // until -1 restores the whole move.
-        var a = history.Pop();
-        while (a != -1)
+        var info = history.Pop();
+        while (info != -1)
         {
             // Each entry packs ball id in the high 16 bits and the pre-move pos in the low 16; id
             // 2 at pos 37 gives 131109.
-            var ball = balls[a >> 16];
+            var ball = balls[info >> 16];
 
             if (upObj.FastFind(ball) != -1)
                 upObj.FastRemove(ball);
-            ball.Undo(this, a & 65535);
+            ball.Undo(this, info & 65535);
             upObj.Insert(ball);
             RefreshBall2D(ball);
 
-            a = history.Pop();
+            info = history.Pop();
         }
         rolling = false;
         rollingBalls = null;

@@ -106,12 +106,12 @@ public class MainGameD: AbstractMainGame {
         }
         // Digits 1–8 in the level text map through this shuffle, so ball numbers vary per play
         // while digit 8 always gives ball 8.
-        var rand = Tools.RandomNumber();
+        var map = Tools.RandomNumber();
         foreach (var item in levelInfo.content.Split(' ')) {
             // Items whose first character is not 1–8 are skipped. A kept item reads as digit, x, z
             // and optionally vortex x, z, one character each through ToNum.
             if (item[0] >= '1' && item[0] <= '8') {
-                var num = rand[Tools.ToNum(item[0]) - 1];
+                var num = map[Tools.ToNum(item[0]) - 1];
                 var ball = Instantiate(tools.balls[num - 1]).GetComponent<Ball>();
                 ball.num = num;
                 ball.id = balls.Count;
