@@ -218,18 +218,18 @@ public class AbstractMiniGame : AbstractGame
         for (int i = 0; i < xx * zz; i++)
         {
             tr.GetChild(i).gameObject.SetActive(true);
-            if (gen.state2[i] == -2)//沙子
+            if (gen.downState[i] == -2)//沙子
             {
-                AbstractObject abstractObject = Instantiate(tool.dirt).AddComponent<Dirt>();
-                abstractObject.pos = i;
-                downObj.Add(abstractObject);
+                AbstractObject dirt = Instantiate(tool.dirt).AddComponent<Dirt>();
+                dirt.pos = i;
+                downObj.Add(dirt);
                 tr.GetChild(i).gameObject.SetActive(false);
             }
-            else if (gen.state2[i] <= -3)//传送带
+            else if (gen.downState[i] <= -3)//传送带
             {
                 var t = Instantiate(tool.track).AddComponent<Track>();
                 t.pos = i;
-                t.state = gen.state2[i];
+                t.state = gen.downState[i];
                 downObj.Add(t);
             }
             if (gen.state[i] == 16)//墙
@@ -286,8 +286,8 @@ public class AbstractMiniGame : AbstractGame
     }
     bool SomethingUpAt(int pos)
     {
-        AbstractMoveableObject amo = upObj.At(pos);
-        return amo != null && amo.active;
+        AbstractMoveableObject obj = upObj.At(pos);
+        return obj != null && obj.active;
     }
     //1~7 -> 1~7  8~14 -> 9~15  1~14不是8
     int RandomNon8Number()
@@ -439,9 +439,9 @@ public class AbstractMiniGame : AbstractGame
     }
     bool CanMoveTo(int pos, int nextPos, int dir)
     {
-        AbstractObject ao1 = downObj.At(pos);
-        AbstractObject ao2 = downObj.At(nextPos);
-        if ((ao1 == null || (ao1 is Track t1 && t1.Test(dir, false))) && (ao2 == null || ao2 is Dirt || (ao2 is Track t2 && t2.Test(dir, true)))) return true;
+        AbstractObject atPos = downObj.At(pos);
+        AbstractObject atNext = downObj.At(nextPos);
+        if ((atPos == null || (atPos is Track t1 && t1.Test(dir, false))) && (atNext == null || atNext is Dirt || (atNext is Track t2 && t2.Test(dir, true)))) return true;
         return false;
     }
     public override void Restart()
@@ -461,19 +461,19 @@ public class AbstractMiniGame : AbstractGame
     public override void Undo()
     {
         if (history.Count == 0) return;
-        int cand = history.Pop();
+        int info = history.Pop();
         // Entries are replayed until the -1 separator, which restores one player move.
-        while (cand != -1)
+        while (info != -1)
         {
-            if ((cand >> 16) < 16)
+            if ((info >> 16) < 16)
             {
-                Ball b = balls[cand >> 16];
+                Ball b = balls[info >> 16];
                 if (upObj.FastFind(b) != -1) upObj.FastRemove(b);
-                b.Undo(this, cand & 65535);
+                b.Undo(this, info & 65535);
                 upObj.Insert(b);
             }
-            else upObj.Find(g => g.id == cand >> 16).Undo(this, cand & 65535);
-            cand = history.Pop();
+            else upObj.Find(g => g.id == info >> 16).Undo(this, info & 65535);
+            info = history.Pop();
         }
         rollingBall = null;
         missing = false;
@@ -481,7 +481,7 @@ public class AbstractMiniGame : AbstractGame
     class Generator
     {
         public readonly int[] state;
-        public readonly int[] state2;
+        public readonly int[] downState;
         public readonly int chapter;
         public readonly int xx;
         public readonly int zz;
@@ -513,24 +513,24 @@ public class AbstractMiniGame : AbstractGame
             xx = game.xx;
             zz = game.zz;
             state = new int[xx * zz];
-            state2 = new int[xx * zz];
+            downState = new int[xx * zz];
             GeneratePuzzle();
         }
         void GeneratePuzzle()
         {
             // Generation works backward from a solved state. It starts with one ball and
             // repeatedly adds balls or walls that would have knocked balls into their current
-            // places. State values are: -1 empty, 0..15 ball index, 16 wall, 17 ice. State2 values
-            // are: -2 sand, and -3 or lower conveyor.
-            for (int x = 0; x < xx; x++) for (int z = 0; z < zz; z++) { state[z * xx + x] = -1; state2[z * xx + x] = -1; }
-            List<int> L = new();
+            // places. State values are: -1 empty, 0..15 ball index, 16 wall, 17 ice. downState
+            // values are: -2 sand, and -3 or lower conveyor.
+            for (int x = 0; x < xx; x++) for (int z = 0; z < zz; z++) { state[z * xx + x] = -1; downState[z * xx + x] = -1; }
+            List<int> candidates = new();
             bool[] trackFlag = new bool[xx * zz];
             int count = Random.Range(6, 10);
             int index = 1;
             Is8 = new bool[count];
             Is8[0] = Random.value < .5f;
             int[] ballPos = new int[count];
-            ballPos[0] = RandomPosInInBound();
+            ballPos[0] = RandomPosInBound();
             firstPos = ballPos[0];
             state[ballPos[0]] = 0;
             // TrackFlag marks cells that some recorded roll passes through. Walls, sand and new
@@ -546,7 +546,7 @@ public class AbstractMiniGame : AbstractGame
                 bool isBlackBall;
                 if (Random.value < .3f)
                 {
-                    L.Clear();
+                    candidates.Clear();
                     for (int i = 0; i < index; i++)
                     {
                         for (int j = 0; j < TotalDir; j++)
@@ -557,16 +557,16 @@ public class AbstractMiniGame : AbstractGame
                                 // Candidate entries are encoded as type << 16 | ball << 8 | dir.
                                 // Type 2 is a ball blocked in that direction, type 3 is a wall and
                                 // type 4 is ice.
-                                if ((!CanMoveTo(ballPos[i], nextPos, j) && state[nextPos] != 17) || (!Is8[i] && state[nextPos] is >= 0 and < 16 && Is8[state[nextPos]])) L.Add(131072 | (i << 8) | j);
+                                if ((!CanMoveTo(ballPos[i], nextPos, j) && state[nextPos] != 17) || (!Is8[i] && state[nextPos] is >= 0 and < 16 && Is8[state[nextPos]])) candidates.Add(131072 | (i << 8) | j);
                             }
                         }
                     }
-                    if (UseIce && Random.value < .5f) L.Add(262144);//冰块
-                    else L.Add(196608);//石墙
-                    // L always holds at least the wall entry here, so this skip only matters if
-                    // that entry is removed.
-                    if (L.Count == 0) continue;
-                    int cand = L[Random.Range(0, L.Count)];//先在所有可能的移动方式中随机挑一个
+                    if (UseIce && Random.value < .5f) candidates.Add(262144);//冰块
+                    else candidates.Add(196608);//石墙
+                    // candidates always holds at least the wall entry here, so this skip only
+                    // matters if that entry is removed.
+                    if (candidates.Count == 0) continue;
+                    int cand = candidates[Random.Range(0, candidates.Count)];//先在所有可能的移动方式中随机挑一个
                     type = cand >> 16;
                     if (type == 4)//冰
                     {
@@ -574,13 +574,13 @@ public class AbstractMiniGame : AbstractGame
                     }
                     else if (type == 3)//墙
                     {
-                        int temp = 0;
+                        int tries = 0;
                         do
                         {
                             cur = Random.Range(0, index);
                             next = NextPos(ballPos[cur], dir = Random.Range(0, TotalDir));
-                        } while (++temp != 30 && (next == -1 || trackFlag[next]));
-                        if (temp == 30) continue;
+                        } while (++tries != 30 && (next == -1 || trackFlag[next]));
+                        if (tries == 30) continue;
                     }
                     else//小球
                     {
@@ -603,34 +603,34 @@ public class AbstractMiniGame : AbstractGame
                     type = isBlackBall ? 1 : 0;
                     if (index < 4 || isBlackBall)
                     {
-                        L.Clear();
+                        candidates.Clear();
                         for (int i = 0; i < index; i++)
                         {
                             if (!isBlackBall || Is8[i])
                             {
-                                L.Add(0 | GetBoundaryPos(0, ballPos[i] / xx));
-                                L.Add(256 | GetBoundaryPos(1, ballPos[i] / xx));
+                                candidates.Add(0 | GetBoundaryPos(0, ballPos[i] / xx));
+                                candidates.Add(256 | GetBoundaryPos(1, ballPos[i] / xx));
                                 if (!Hexagon)
                                 {
-                                    L.Add(512 | GetBoundaryPos(2, ballPos[i] % xx));
-                                    L.Add(768 | GetBoundaryPos(3, ballPos[i] % xx));
+                                    candidates.Add(512 | GetBoundaryPos(2, ballPos[i] % xx));
+                                    candidates.Add(768 | GetBoundaryPos(3, ballPos[i] % xx));
                                 }
                                 else
                                 {
-                                    L.Add(512 | GetBoundaryPos(2, ballPos[i] / xx / 2 - ballPos[i] % xx));
-                                    L.Add(768 | GetBoundaryPos(3, ballPos[i] / xx / 2 - ballPos[i] % xx));
-                                    L.Add(1024 | GetBoundaryPos(4, (ballPos[i] / xx + 1) / 2 + ballPos[i] % xx));
-                                    L.Add(1280 | GetBoundaryPos(5, (ballPos[i] / xx + 1) / 2 + ballPos[i] % xx));
+                                    candidates.Add(512 | GetBoundaryPos(2, ballPos[i] / xx / 2 - ballPos[i] % xx));
+                                    candidates.Add(768 | GetBoundaryPos(3, ballPos[i] / xx / 2 - ballPos[i] % xx));
+                                    candidates.Add(1024 | GetBoundaryPos(4, (ballPos[i] / xx + 1) / 2 + ballPos[i] % xx));
+                                    candidates.Add(1280 | GetBoundaryPos(5, (ballPos[i] / xx + 1) / 2 + ballPos[i] % xx));
                                 }
                             }
                         }
                         cur = -1;
-                        while (L.Count > 0)
+                        while (candidates.Count > 0)
                         {
-                            int cand = Random.Range(0, L.Count);
-                            dir = L[cand] >> 8;
-                            next = L[cand] & 255;
-                            L.RemoveAt(cand);
+                            int cand = Random.Range(0, candidates.Count);
+                            dir = candidates[cand] >> 8;
+                            next = candidates[cand] & 255;
+                            candidates.RemoveAt(cand);
                             // A new ball is placed at the board edge in line with an existing
                             // ball. HitInfo confirms that an unobstructed reverse path reaches
                             // that ball.
@@ -643,7 +643,7 @@ public class AbstractMiniGame : AbstractGame
                     }
                     else
                     {
-                        int temp = 0;
+                        int tries = 0;
                         while (true)
                         {
                             dir = Random.Range(0, TotalDir);
@@ -652,7 +652,7 @@ public class AbstractMiniGame : AbstractGame
                             else if (dir < 4) next = GetBoundaryPos(dir, Random.Range(-5, 3));
                             else next = GetBoundaryPos(dir, Random.Range(3, 10));
                             // After 20 failed tries the whole puzzle is regenerated from scratch.
-                            if (++temp == 20)
+                            if (++tries == 20)
                             {
                                 GeneratePuzzle();
                                 return;
@@ -671,30 +671,30 @@ public class AbstractMiniGame : AbstractGame
                 nextCur = ballPos[cur];
                 backDir = dir ^ 1;
                 int dig = -1, curDig = 0, last;
-                L.Clear();
+                candidates.Clear();
                 while (true)
                 {
                     // The struck ball is walked backward from its position. The walk collects
-                    // possible earlier resting cells in L, and the chance of collecting a cell
-                    // grows with distance.
-                    if (state2[nextCur] <= -3) backDir ^= 3 + state2[nextCur] % 2;
+                    // possible earlier resting cells in candidates, and the chance of collecting a
+                    // cell grows with distance.
+                    if (downState[nextCur] <= -3) backDir ^= 3 + downState[nextCur] % 2;
                     nextCur = NextPos(last = nextCur, backDir);//上一块砖的位置，下一步的位置
                     bool hit = nextCur >= 0 && CanMoveTo(nextCur, last, backDir ^ 1);
                     if (!hit || state[nextCur] >= 0)
                     {
                         bool isBall = hit && state[nextCur] is >= 0 and < 16 && (!isBlackBall || Is8[state[nextCur]]);
                         int ncur = last;
-                        if (L.Count > 0)
+                        if (candidates.Count > 0)
                         {
                             moved = true;//产生移动
                             // When the reverse path runs into another ball, that ball may become
                             // the next link of a chain collision, with 30% odds. In that case the
                             // current ball stays adjacent to it.
                             if (isBall && Random.value < .3f) ncur = last;
-                            else ncur = L[Random.Range(0, L.Count)];
+                            else ncur = candidates[Random.Range(0, candidates.Count)];
                             state[ballPos[cur]] = -1;
                             state[ballPos[cur] = ncur] = cur;
-                            L.Clear();//清空缓冲区
+                            candidates.Clear();//清空缓冲区
                         }
                         if (!isBall || ncur != last) break;
                         cur = state[nextCur];
@@ -703,7 +703,7 @@ public class AbstractMiniGame : AbstractGame
                     }
                     else
                     {
-                        if (Random.value < (++curDig) * 0.1f) L.Add(nextCur);
+                        if (Random.value < (++curDig) * 0.1f) candidates.Add(nextCur);
                         else if (Random.value < curDig * 0.25f)
                         {
                             for (int i = 0; i < TotalDir; i++)
@@ -712,16 +712,16 @@ public class AbstractMiniGame : AbstractGame
                                 int pos = NextPos(nextCur, i);
                                 if (pos >= 0 && state[pos] != -1)
                                 {
-                                    L.Add(nextCur);
+                                    candidates.Add(nextCur);
                                     break;
                                 }
                             }
                         }
                         // At most two conveyors are placed, only on cells not yet used by a path.
                         // The belt orientation is chosen so that it turns the reverse direction.
-                        if (UseTrack && !trackFlag[nextCur] && dig == -1 && L.Count > 0 && addedTrackCount < 2 && state2[nextCur] == -1 && Random.value < 0.2f)
+                        if (UseTrack && !trackFlag[nextCur] && dig == -1 && candidates.Count > 0 && addedTrackCount < 2 && downState[nextCur] == -1 && Random.value < 0.2f)
                         {
-                            state2[dig = nextCur] = -3 - (
+                            downState[dig = nextCur] = -3 - (
                                 backDir == 2 ? Random.Range(2, 4) :
                                 backDir == 1 ? Random.Range(1, 3) :
                                 backDir == 0 ? Random.Range(0, 2) * 3 :
@@ -732,14 +732,14 @@ public class AbstractMiniGame : AbstractGame
                 }
                 if (moved)
                 {
-                    bool v = false;
+                    bool reached = false;
                     int newBackDir = backDir ^ 1;
                     while (true)
                     {
-                        if (last == ballPos[cur]) v = true;//代表已经到过移动后所在的位置
-                        if (v) trackFlag[last] = true;
+                        if (last == ballPos[cur]) reached = true;//代表已经到过移动后所在的位置
+                        if (reached) trackFlag[last] = true;
                         if (type > 1 && last == next) break;
-                        if (state2[last] <= -3) newBackDir ^= 3 + state2[last] % 2;
+                        if (downState[last] <= -3) newBackDir ^= 3 + downState[last] % 2;
                         last = NextPos(last, newBackDir);
                         if (last == -1) break;
                     }
@@ -747,7 +747,7 @@ public class AbstractMiniGame : AbstractGame
                     {
                         // A tentative conveyor that the final path did not cross, or that lies
                         // under the ball's new resting cell, is removed again.
-                        if (!trackFlag[dig] || dig == ballPos[cur]) { state2[dig] = -1; addedTrackCount--; }
+                        if (!trackFlag[dig] || dig == ballPos[cur]) { downState[dig] = -1; addedTrackCount--; }
                     }
                     if (type == 4) { addedTrackCount++; state[next] = 17; }
                     else if (type == 3) state[next] = 16;
@@ -779,22 +779,22 @@ public class AbstractMiniGame : AbstractGame
                     if (cur / xx < minZ) minZ = cur / xx;
                     if (cur / xx > maxZ) maxZ = cur / xx;
                 }
-                L.Clear();
+                candidates.Clear();
                 // Sand goes inside the rows and columns spanned by the balls, away from paths. No
                 // two sand cells share a row or column, and each addition has a 40% chance of
                 // ending the loop.
-                for (int i = 1; i < xx - 1; i++) for (int j = minZ + 1; j < maxZ; j++) if (!trackFlag[j * xx + i]) L.Add(j * xx + i);
-                for (int i = minX + 1; i < maxX; i++) for (int j = 1; j < zz - 1; j++) if (!trackFlag[j * xx + i]) L.Add(j * xx + i);
+                for (int i = 1; i < xx - 1; i++) for (int j = minZ + 1; j < maxZ; j++) if (!trackFlag[j * xx + i]) candidates.Add(j * xx + i);
+                for (int i = minX + 1; i < maxX; i++) for (int j = 1; j < zz - 1; j++) if (!trackFlag[j * xx + i]) candidates.Add(j * xx + i);
                 List<int> dirts = new();
-                while (L.Count > 0)
+                while (candidates.Count > 0)
                 {
-                    int cand = Random.Range(0, L.Count);
-                    if (!dirts.Any(cand2 => (L[cand] / xx == cand2 / xx) || (L[cand] % xx == cand2 % xx)))
+                    int cand = Random.Range(0, candidates.Count);
+                    if (!dirts.Any(placed => (candidates[cand] / xx == placed / xx) || (candidates[cand] % xx == placed % xx)))
                     {
-                        dirts.Add(L[cand]);
-                        state2[L[cand]] = -2;
+                        dirts.Add(candidates[cand]);
+                        downState[candidates[cand]] = -2;
                     }
-                    L.RemoveAt(cand);
+                    candidates.RemoveAt(cand);
                     if (Random.value < 0.4f) break;
                 }
             }
@@ -802,7 +802,7 @@ public class AbstractMiniGame : AbstractGame
         /// <summary>
         /// Balls start at least 2 cells from every edge.
         /// </summary>
-        int RandomPosInInBound() => Random.Range(2, zz - 2) * xx + Random.Range(2, xx - 2);
+        int RandomPosInBound() => Random.Range(2, zz - 2) * xx + Random.Range(2, xx - 2);
         int GetBoundaryPos(int dir, int param)
         {
             if (dir == 0) return param * xx + xx - 1;
@@ -845,7 +845,7 @@ public class AbstractMiniGame : AbstractGame
                     if (!use8ball || Is8[state[next]]) return (backDir ^ 1) << 8 | state[next];
                     return -1;
                 }
-                if (state2[next] <= -3) backDir ^= 3 + state2[next] % 2;
+                if (downState[next] <= -3) backDir ^= 3 + downState[next] % 2;
             }
             return -1;
         }
@@ -872,10 +872,10 @@ public class AbstractMiniGame : AbstractGame
             {
                 // Each conveyor state allows leaving in two directions and entering from two
                 // others. Walls and ice (16 and above) always block entry.
-                if ((state2[pos] != -1 && !((state2[pos] == -3 && (dir == 1 || dir == 2)) || (state2[pos] == -4 && (dir == 0 || dir == 2)) || (state2[pos] == -5 && (dir == 0 || dir == 3)) || (state2[pos] == -6 && (dir == 1 || dir == 3)))) || state[nextPos] >= 16) return false;
-                return state2[nextPos] == -1 || (state2[nextPos] == -3 && (dir == 0 || dir == 3)) || (state2[nextPos] == -4 && (dir == 1 || dir == 3)) || (state2[nextPos] == -5 && (dir == 1 || dir == 2)) || (state2[nextPos] == -6 && (dir == 0 || dir == 2));
+                if ((downState[pos] != -1 && !((downState[pos] == -3 && (dir == 1 || dir == 2)) || (downState[pos] == -4 && (dir == 0 || dir == 2)) || (downState[pos] == -5 && (dir == 0 || dir == 3)) || (downState[pos] == -6 && (dir == 1 || dir == 3)))) || state[nextPos] >= 16) return false;
+                return downState[nextPos] == -1 || (downState[nextPos] == -3 && (dir == 0 || dir == 3)) || (downState[nextPos] == -4 && (dir == 1 || dir == 3)) || (downState[nextPos] == -5 && (dir == 1 || dir == 2)) || (downState[nextPos] == -6 && (dir == 0 || dir == 2));
             }
-            return state2[pos] == -1 && state2[nextPos] < 0 && state[nextPos] < 16;
+            return downState[pos] == -1 && downState[nextPos] < 0 && state[nextPos] < 16;
         }
     }
 }
